@@ -103,6 +103,6 @@ public class Plugin : BaseUnityPlugin
 
     void OnDestroy()
     {
-        harmony?.UnpatchSelf();
+        harmony?.UnpatchAll(Guid);
     }
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using HarmonyLib;
 using REPOLib.Modules;
 using UnityEngine;

@@ -47,7 +47,10 @@ namespace REPOLib.Modules
     /// <summary>On a spawned box, gives the player who used it one level of the upgrade named by _upgradeId.</summary>
     public class REPOLibItemUpgrade : MonoBehaviour
     {
+        // Set through reflection: GeneratorMod writes it on the prefab and on each spawned copy.
+#pragma warning disable CS0649
         string _upgradeId;
+#pragma warning restore CS0649
 
         public void Upgrade()
         {

@@ -64,8 +64,7 @@ internal static class ChargingStationAccess
             return false;
         }
 
-        // A MaxCharge of zero or less is treated as 1, so the division into normalized never
-        // divides by zero.
+        // A MaxCharge of zero or less is treated as 1, as in the Update postfix's cap.
         int max = Mathf.Max(1, Plugin.MaxCharge.Value);
         int before = (int)ChargeTotal.GetValue(station);
         // Negative percent drains; the result stays within 0..max. Example: max 100, before 95,
@@ -80,8 +79,9 @@ internal static class ChargingStationAccess
         ChargeTotal.SetValue(station, after);
         Plugin.Log.LogInfo($"AddCharge set: total={(int)ChargeTotal.GetValue(station)}");
 
-        // Keep the 0..1 float and the visible bar segments in step with the total.
-        float normalized = after / (float)max;
+        // Keep the 0..1 float and the visible bar segments in step with the total. The total is a
+        // percent of a full bar, as in the Update postfix, so MaxCharge caps it but is not 1.0.
+        float normalized = after / 100f;
 
         if (ChargeFloat != null && ChargeFloat.FieldType == typeof(float))
             ChargeFloat.SetValue(station, normalized);

@@ -42,8 +42,8 @@ internal static class GeneratorItemFactory
         if (item.value == null) item.value = ScriptableObject.CreateInstance<Value>();
         // Stored at a quarter of BasePrice. Example: 25000 gives 6250 for both min and max, so the
         // value has no random spread.
-        item.value.valueMin = Plugin.BasePrice.Value / 4f;
-        item.value.valueMax = Plugin.BasePrice.Value / 4f;
+        item.value.valueMin = Plugin.BasePrice.Value / Plugin.ShopValueMultiplier;
+        item.value.valueMax = Plugin.BasePrice.Value / Plugin.ShopValueMultiplier;
         int maxPurchases = Plugin.MaxPurchases.Value;
         // maxPurchaseAmount and maxAmount are both set to the same configured cap.
         item.maxPurchase = true;

@@ -77,7 +77,7 @@ internal static class ChargingStationAccess
         Plugin.Log.LogInfo($"AddCharge called: percent={percent}, before={before}, max={max}");
 
         ChargeTotal.SetValue(station, after);
-        Plugin.Log.LogInfo($"AddCharge set: total={(int)ChargeTotal.GetValue(station)}");
+        Plugin.Log.LogInfo($"AddCharge set: total={ChargeTotal.GetValue(station)}");
 
         // Keep the 0..1 float and the visible bar segments in step with the total. The total is a
         // percent of a full bar, as in the Update postfix, so MaxCharge caps it but is not 1.0.
@@ -105,7 +105,7 @@ internal static class ChargingStationAccess
 
         // Log every charge-shaped field, once.
         var interesting = typeof(ChargingStation)
-            .GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            .GetFields(Flags)
             .Where(f => f.Name.StartsWith("charge", StringComparison.OrdinalIgnoreCase))
             .Select(f => $"{f.FieldType.Name} {f.Name}={f.GetValue(station)}");
 

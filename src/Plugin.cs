@@ -1,4 +1,3 @@
-using System;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
